@@ -59,7 +59,10 @@ namespace CustomActions
 			}else{
 				// Otherwise INSTALLVIDEOS must parse as an integer, and a missing or non-numeric
 				// value throws. Only 2 requests the extra videos, and the choice is stored as
-				// "True" or "False" for later runs.
+				// "True" or "False" for later runs. The read-only key is closed first, as it is
+				// replaced below.
+				if(key != null)
+					key.Close();
 				if(Int32.Parse(Context.Parameters[KEY_INSTALLVIDEOS]) == 2)
 					addlVideos = true;
                     

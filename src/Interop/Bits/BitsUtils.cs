@@ -28,10 +28,16 @@ namespace Interop.Bits {
 			Guid downloadGuid;
 			IBackgroundCopyManager bitsMgr = (IBackgroundCopyManager)new BackgroundCopyManager();
 			bitsMgr.CreateJob("GT2003" + fileUrl,BG_JOB_TYPE.BG_JOB_TYPE_DOWNLOAD,out downloadGuid, out bitsJob);
-			bitsJob.AddFile(fileUrl,filePath);
-			// Files added to a job do not download until Resume, because a newly created job
-			// starts suspended.
-			bitsJob.Resume();
+			try{
+				bitsJob.AddFile(fileUrl,filePath);
+				// Files added to a job do not download until Resume, because a newly created job
+				// starts suspended.
+				bitsJob.Resume();
+			}catch{
+				// A job that cannot take the file or start is cancelled, not left suspended.
+				bitsJob.Cancel();
+				throw;
+			}
 		}
 
 
@@ -62,8 +68,9 @@ namespace Interop.Bits {
 					}// end if there are any more in enum
 				} // end while there are more copy jobs
 			}catch{
-				// Any failure partway through returns an empty list, never a partial one.
-				jobs.Clear();
+				// Any failure partway through reaches the caller, so a missed job is not taken
+				// for no job.
+				throw;
 			}
 			return jobs;
 		}// end GetCopyJobs
