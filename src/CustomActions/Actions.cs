@@ -46,14 +46,14 @@ namespace CustomActions
 
 
 		public override void Commit(IDictionary savedState){
-			bool installVideos = false;
+			bool choiceStored = false;
 			RegistryKey key = Registry.LocalMachine.OpenSubKey(REG_KEY);
 			bool addlVideos = false;
 			// An existing IncludeVideos value means an earlier install already chose. Its text is
-			// parsed as a Boolean, and installVideos is set so the manifest is left untouched
+			// parsed as a Boolean, and choiceStored is set so the manifest is left untouched
 			// below.
 			if(key!=null && key.GetValue(REG_INCLUDEVIDEOS) != null){
-				installVideos = true;
+				choiceStored = true;
 				object val = key.GetValue(REG_INCLUDEVIDEOS);
 				addlVideos = Boolean.Parse(val.ToString());
 			}else{
@@ -89,7 +89,7 @@ namespace CustomActions
 					string destFile = (Context.Parameters[KEY_PATH].EndsWith("\\") ? Context.Parameters[KEY_PATH] + "videos\\" + fi.Name : Context.Parameters[KEY_PATH] + "\\" + "videos\\" + fi.Name);
 					fi.CopyTo(destFile,true);
 				}
-			}else if(!installVideos){
+			}else if(!choiceStored){
 				// nuke the videos from TourManifest so we don't get missing videos from a normal install
 				string line = null;
 				FileStream fs = null;
