@@ -91,14 +91,14 @@ namespace CustomActions
 				}
 			}else if(!choiceStored){
 				// nuke the videos from TourManifest so we don't get missing videos from a normal install
-				string line = null;
+				string text = null;
 				FileStream fs = null;
 				StreamReader sr = null;
 				string file = (Context.Parameters[KEY_PATH].EndsWith("\\") ? Context.Parameters[KEY_PATH] + "TourManifest.xml" : Context.Parameters[KEY_PATH] + "\\" + "TourManifest.xml");
 				try{
 					fs = new FileStream(file,FileMode.Open, FileAccess.Read);
 					sr = new StreamReader(fs);
-					line = sr.ReadToEnd();
+					text = sr.ReadToEnd();
 				}finally{
 					if(sr!=null)
 						sr.Close();
@@ -108,14 +108,14 @@ namespace CustomActions
 				// The pattern is greedy and case-insensitive, so everything from the first
 				// <videos> to the last </videos> collapses into one empty element.
 				Regex rgx = new Regex("<videos>(.|\n)*</videos>",RegexOptions.IgnoreCase);
-				line = rgx.Replace(line,"<Videos />");
+				text = rgx.Replace(text,"<Videos />");
 				StreamWriter sw = null;
 				try{
 					// FileMode.Create truncates the manifest before the edited text is written
 					// back.
 					fs = new FileStream(file,FileMode.Create,FileAccess.Write);
 					sw = new StreamWriter(fs);
-					sw.Write(line);
+					sw.Write(text);
 				}finally{
 					if(sw!=null)
 						sw.Close();
