@@ -47,17 +47,17 @@ namespace Interop.Bits {
 				IBackgroundCopyManager bitsMgr = (IBackgroundCopyManager)new BackgroundCopyManager();
 				IEnumBackgroundCopyJobs bitsEnum;
 				if(allUsers)
-					bitsMgr.EnumJobs(Convert.ToUInt32(1),out bitsEnum);
+					bitsMgr.EnumJobs(1,out bitsEnum);
 				else
-					bitsMgr.EnumJobs(Convert.ToUInt32(0),out bitsEnum);
+					bitsMgr.EnumJobs(0,out bitsEnum);
 				IBackgroundCopyJob nextJob;
-				uint fetched = Convert.ToUInt32(0);
+				uint fetched = 0;
 				/* set this to true to get the iterator right the first time around */
 				int bitsCount = 1;
 				// fetched is 1 while jobs remain and 0 at the end, which ends the loop; starting
 				// bitsCount at 1 forces the first pass.
 				while(bitsCount == 1){
-					bitsEnum.Next(Convert.ToUInt32(1), out nextJob, out fetched);
+					bitsEnum.Next(1, out nextJob, out fetched);
 					bitsCount = Convert.ToInt32(fetched);
 					if(bitsCount==1){
 						string name;
