@@ -43,35 +43,29 @@ namespace Interop.Bits {
 
 		public static System.Collections.ArrayList GetCopyJobs(bool allUsers){
 			System.Collections.ArrayList jobs = new System.Collections.ArrayList();
-			try{
-				IBackgroundCopyManager bitsMgr = (IBackgroundCopyManager)new BackgroundCopyManager();
-				IEnumBackgroundCopyJobs bitsEnum;
-				if(allUsers)
-					bitsMgr.EnumJobs(1,out bitsEnum);
-				else
-					bitsMgr.EnumJobs(0,out bitsEnum);
-				IBackgroundCopyJob nextJob;
-				uint fetched = 0;
-				/* set this to true to get the iterator right the first time around */
-				int bitsCount = 1;
-				// fetched is 1 while jobs remain and 0 at the end, which ends the loop; starting
-				// bitsCount at 1 forces the first pass.
-				while(bitsCount == 1){
-					bitsEnum.Next(1, out nextJob, out fetched);
-					bitsCount = Convert.ToInt32(fetched);
-					if(bitsCount==1){
-						string name;
-						nextJob.GetDisplayName(out name);
-						if(name.IndexOf("GT2003") > -1){
-							jobs.Add(nextJob);
-						}// end if it's one of our jobs
-					}// end if there are any more in enum
-				} // end while there are more copy jobs
-			}catch{
-				// Any failure partway through reaches the caller, so a missed job is not taken
-				// for no job.
-				throw;
-			}
+			IBackgroundCopyManager bitsMgr = (IBackgroundCopyManager)new BackgroundCopyManager();
+			IEnumBackgroundCopyJobs bitsEnum;
+			if(allUsers)
+				bitsMgr.EnumJobs(1,out bitsEnum);
+			else
+				bitsMgr.EnumJobs(0,out bitsEnum);
+			IBackgroundCopyJob nextJob;
+			uint fetched = 0;
+			/* set this to true to get the iterator right the first time around */
+			int bitsCount = 1;
+			// fetched is 1 while jobs remain and 0 at the end, which ends the loop; starting
+			// bitsCount at 1 forces the first pass.
+			while(bitsCount == 1){
+				bitsEnum.Next(1, out nextJob, out fetched);
+				bitsCount = Convert.ToInt32(fetched);
+				if(bitsCount==1){
+					string name;
+					nextJob.GetDisplayName(out name);
+					if(name.IndexOf("GT2003") > -1){
+						jobs.Add(nextJob);
+					}// end if it's one of our jobs
+				}// end if there are any more in enum
+			} // end while there are more copy jobs
 			return jobs;
 		}// end GetCopyJobs
 
